@@ -19,8 +19,8 @@ namespace FlyExe
     public partial class MainWindow : Window
     {
         /// <summary>
-        /// Set through the out parameter of ExeABypassB; when the dialog is cancelled it keeps the
-        /// value from the previous click.
+        /// Set through the out parameter of ExeABypassB; each click starts it at false, so a
+        /// cancelled dialog reports 未成功.
         /// </summary>
         public bool isSuccess = false;
 
@@ -73,6 +73,7 @@ namespace FlyExe
 
         private void Button_Click_ABypassB(object sender, RoutedEventArgs e)
         {
+            isSuccess = false;
             bool isSelect;
             string path = OpExplorer("导入航点文件", out isSelect);
             StrPrint("开始");

@@ -10,6 +10,10 @@ namespace FlightRoute
 {
     public static class FlyBase
     {
+        // AirImitation的默认航线间距和飞行间距
+        public const double TestR = 180;
+        public const double TestV = 900;
+
         // 读取全部文件行
         private static string[] ReadFile(string path)
         {
@@ -939,9 +943,10 @@ namespace FlightRoute
             // 算法一
             List<int> toSave = new List<int>();
             // 第一段绕行(算法一避让)
-            FlyBase.AirImitation(startPos, middlePos);//返回需要检测的飞机
+            List<int[]> pairs = FlyBase.AirImitation(startPos, middlePos);//返回需要检测的飞机
             // 第二段绕行(算法一避让)
-            FlyBase.AirImitation(middlePos, endPos);
+            pairs.AddRange(FlyBase.AirImitation(middlePos, endPos));
+            toSave.AddRange(TwoArrToArr(pairs));
             return toSave;
         }
     }
