@@ -24,6 +24,8 @@ namespace FlyExe
         /// </summary>
         public bool isSuccess = false;
 
+        static readonly string desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory);
+
         public MainWindow()
         {
             InitializeComponent();
@@ -97,9 +99,9 @@ namespace FlyExe
                     if (newPos.Count > 2) pathStr_C += lin + " 0 " + newPos[2][lin-1].x + " " + newPos[2][lin-1].y + " " + newPos[2][lin-1].z + "\r\n";
                     lin++;
                 }
-                SaveFile("C:/Users/operator/Desktop/a.txt", pathStr_A);
-                if (newPos.Count > 1) SaveFile("C:/Users/operator/Desktop/b.txt", pathStr_B);
-                if (newPos.Count > 2) SaveFile("C:/Users/operator/Desktop/c.txt", pathStr_C);
+                SaveFile(Path.Combine(desktopPath, "a.txt"), pathStr_A);
+                if (newPos.Count > 1) SaveFile(Path.Combine(desktopPath, "b.txt"), pathStr_B);
+                if (newPos.Count > 2) SaveFile(Path.Combine(desktopPath, "c.txt"), pathStr_C);
 
 
             }
@@ -130,7 +132,7 @@ namespace FlyExe
                     // comma stays because SaveFile trims only line breaks.
                     pathStr += oP[0] + "-" + oP[1] + ",";
                 }
-                SaveFile("C:/Users/tester/Desktop/a.txt", pathStr);
+                SaveFile(Path.Combine(desktopPath, "a.txt"), pathStr);
             }
         }
 

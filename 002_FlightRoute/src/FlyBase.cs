@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -24,6 +25,7 @@ namespace FlightRoute
             {
                 line_all.Add(line);
             }
+            sr.Close();
             // A file read as a single line is split at every "/>" so each element gets its own
             // entry; the split drops the "/>" itself.
             if (line_all.Count == 1)
@@ -66,8 +68,8 @@ namespace FlightRoute
 
                     // Coordinates are used as drawn: no radius scaling, no centering, and cy goes
                     // to z without a sign change.
-                    double px = Convert.ToDouble(x_str);
-                    double pz = Convert.ToDouble(y_str);
+                    double px = Convert.ToDouble(x_str, CultureInfo.InvariantCulture);
+                    double pz = Convert.ToDouble(y_str, CultureInfo.InvariantCulture);
                     pos_list.Add(new Vector3(px, 0, pz));
                 }
             }
@@ -114,7 +116,7 @@ namespace FlightRoute
                 else
                 {
                     string[] poss = lines[i].Split(' ');
-                    pos[pl % flightNum] = new Vector3(Convert.ToDouble(poss[1]), Convert.ToDouble(poss[2]), Convert.ToDouble(poss[3]));
+                    pos[pl % flightNum] = new Vector3(Convert.ToDouble(poss[1], CultureInfo.InvariantCulture), Convert.ToDouble(poss[2], CultureInfo.InvariantCulture), Convert.ToDouble(poss[3], CultureInfo.InvariantCulture));
                     // A fresh array is started after each full block, so each element of the
                     // result is a separate array.
                     if (pl % flightNum == flightNum - 1)
@@ -151,9 +153,9 @@ namespace FlightRoute
                     // Each circle is scaled by its own radius so that radius becomes 100: r 2, cx
                     // 30, cy 40 gives (1500, 0, −2000). SVG y grows downward, so it is negated
                     // into z. A radius of 0 gives an infinite scale.
-                    double scale = 100 / Convert.ToDouble(r_str);
-                    double px = scale * Convert.ToDouble(x_str);
-                    double pz = scale * Convert.ToDouble(y_str) * -1;
+                    double scale = 100 / Convert.ToDouble(r_str, CultureInfo.InvariantCulture);
+                    double px = scale * Convert.ToDouble(x_str, CultureInfo.InvariantCulture);
+                    double pz = scale * Convert.ToDouble(y_str, CultureInfo.InvariantCulture) * -1;
                     pos_list.Add(new Vector3(px, 0, pz));
                 }
             }
@@ -202,7 +204,7 @@ namespace FlightRoute
                         string pX = pp.Match(one_line).Groups["markX"].ToString();
                         string pY = pp.Match(one_line).Groups["markY"].ToString();
                         string pZ = pp.Match(one_line).Groups["markZ"].ToString();
-                        pos_list.Add(new Vector3(Convert.ToDouble(pX), Convert.ToDouble(pY), Convert.ToDouble(pZ)));
+                        pos_list.Add(new Vector3(Convert.ToDouble(pX, CultureInfo.InvariantCulture), Convert.ToDouble(pY, CultureInfo.InvariantCulture), Convert.ToDouble(pZ, CultureInfo.InvariantCulture)));
                     }
                 }
                 l++;
