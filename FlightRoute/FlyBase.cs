@@ -40,7 +40,7 @@ namespace FlightRoute
                 int i = 0;
                 foreach (string item in line_all)
                 {
-                    linesA[i] = (string)item;
+                    linesA[i] = item;
                     i++;
                 }
                 return linesA;
@@ -55,7 +55,6 @@ namespace FlightRoute
             ArrayList pos_list = new ArrayList();
             string pattern_x = @"cx=\""(?<mark>\-{0,1}\d*\.{0,1}\d*)\""";
             string pattern_y = @"cy=\""(?<mark>\-{0,1}\d*\.{0,1}\d*)\""";
-            string pattern_r = @"r=\""(?<mark>\d*\.{0,1}\d*)\""";
 
             foreach (string line in lines)
             {
@@ -540,7 +539,7 @@ namespace FlightRoute
                 Vector3 endScheme1 = endPos[num1];
                 Vector3 endScheme2 = endPos[num2];
                 // 进行飞行直线化航行计算的帧数
-                double numFps, gagel;
+                double numFps;
                 // The simulation covers the longer flight time plus one second at checkFps frames
                 // per second: flights of 4.2 and 3 seconds give 5.2 × 10 = 52 frames.
                 if (flyTimeList[num1] >= flyTimeList[num2])
@@ -551,9 +550,8 @@ namespace FlightRoute
                 {
                     numFps = flyTimeList[num2] + 1;
                 }
-                gagel = Convert.ToInt32(numFps);
                 // 开始进行直线航行计算
-                for (int num3 = 0; (double)num3 < numFps * checkFps; num3++)
+                for (int num3 = 0; num3 < numFps * checkFps; num3++)
                 {
                     // 直线航行计算
                     endPos[num1].setZero(startPos[num1]);
@@ -580,7 +578,7 @@ namespace FlightRoute
                         endPos[num2].setFormerly(startPos[num2]);
                     }
                     // 检测直线航行后，重新绕行后飞机是否存在碰撞状况
-                    if (GageLength(endPos[num1], endPos[num2]) < (spaceBetween + 300 * ((double)recentDistanceInfo[ti] / lineDistance)))
+                    if (GageLength(endPos[num1], endPos[num2]) < (spaceBetween + 300 * (recentDistanceInfo[ti] / lineDistance)))
                     {
                         endPos[num1] = endScheme1;
                         endPos[num2] = endScheme2;
@@ -829,8 +827,7 @@ namespace FlightRoute
             double[] A = new double[] { 0.5, 0.6, 0.4, 0.7, 0.3 };
             // The second stage starts from waypoints at half of each route, spread 1.2 times as
             // far from their common centroid.
-            Vector3[] mblackup = FlyBase.SetMiddleCurvedValue(startPos, endPos, 0.5, 1.2);
-            Vector3[] midPos = mblackup;
+            Vector3[] midPos = FlyBase.SetMiddleCurvedValue(startPos, endPos, 0.5, 1.2);
             bool isInvoke = false;
             StrPrint("中(二)段绕行开始");
             //  第二段
