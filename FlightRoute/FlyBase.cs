@@ -481,7 +481,7 @@ namespace FlightRoute
         }
 
         // 算法一相似路线计算
-        public static List<int[]> AirImitation(Vector3[] startPos, Vector3[] endPos, double lineDistance = 180, double spaceBetween = 900, int checkFps = 10)
+        public static List<int[]> AirImitation(Vector3[] startPos, Vector3[] endPos, double lineDistance = TestR, double spaceBetween = TestV, int checkFps = 10)
         {
             int len = startPos.Length;
             double[] lengthList = new double[len];
