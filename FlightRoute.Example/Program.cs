@@ -7,8 +7,8 @@ namespace FlightRoute.Example
     {
         static void Main(string[] args)
         {
-            string[] strPattern;
-            List<Vector3[]> v2Pos = FlyBase.TxtToPos(args[0], out strPattern);
+            string[] flightPointNames;
+            List<Vector3[]> v2Pos = FlyBase.TxtToPos(args[0], out flightPointNames);
 
             // 碰撞排序
             List<int[]> outP = FlyBase.AirImitation(v2Pos[0], v2Pos[1], FlyBase.TestR, FlyBase.TestV, 10);

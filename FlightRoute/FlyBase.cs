@@ -337,11 +337,11 @@ namespace FlightRoute
             double Cda = Cx * Ax + Cy * Ay + Cz * Az;
             double Cdb = Cx * Bx + Cy * By + Cz * Bz;
             // res is |A|²|B|² − (A·B)², zero when the directions are parallel. cRes1/divisor and
-            // bRes1/dividend keep each fraction as numerator and denominator so clamping can
+            // bRes1/bDivisor keep each fraction as numerator and denominator so clamping can
             // replace either part.
             double res = pA * pB - Bap * Bap;
             double divisor = res;
-            double dividend = res;
+            double bDivisor = res;
             double cRes1 = 0;
             double bRes1 = 0;
 
@@ -353,7 +353,7 @@ namespace FlightRoute
                 cRes1 = 0;
                 divisor = 1;
                 bRes1 = Cdb;
-                dividend = pB;
+                bDivisor = pB;
             }
             else
             {
@@ -364,13 +364,13 @@ namespace FlightRoute
                 {
                     cRes1 = 0;
                     bRes1 = Cdb;
-                    dividend = pB;
+                    bDivisor = pB;
                 }
                 else if (cRes1 > divisor)
                 {
                     cRes1 = divisor;
                     bRes1 = Cdb + Bap;
-                    dividend = pB;
+                    bDivisor = pB;
                 }
             }
 
@@ -391,9 +391,9 @@ namespace FlightRoute
                     divisor = pA;
                 }
             }
-            else if (bRes1 > dividend)
+            else if (bRes1 > bDivisor)
             {
-                bRes1 = dividend;
+                bRes1 = bDivisor;
                 if ((-Cda + Bap) < 0)
                     cRes1 = 0;
                 else if ((-Cda + Bap) > pA)
@@ -406,34 +406,34 @@ namespace FlightRoute
             }
 
             // 存储中间结果
-            double calculateWay1, calculateWay2;
+            double fA, fB;
             if (IsEqual(cRes1, 0))
             {
-                calculateWay1 = 0.0;
+                fA = 0.0;
             }
             else
             {
-                calculateWay1 = cRes1 / divisor;
+                fA = cRes1 / divisor;
             }
 
             if (IsEqual(bRes1, 0))
             {
-                calculateWay2 = 0.0;
+                fB = 0.0;
             }
             else
             {
-                calculateWay2 = (bRes1) / (dividend);
+                fB = bRes1 / bDivisor;
             }
 
             // x, y, z is the vector between the two closest points: A (0,0,0)→(10,0,0) and B
             // (5,−5,3)→(5,5,3) give fA 0.5, fB 0.5, distance 3.
-            double x = Cx + calculateWay1 * Ax - calculateWay2 * Bx;
-            double y = Cy + calculateWay1 * Ay - calculateWay2 * By;
-            double z = Cz + calculateWay1 * Az - calculateWay2 * Bz;
+            double x = Cx + fA * Ax - fB * Bx;
+            double y = Cy + fA * Ay - fB * By;
+            double z = Cz + fA * Az - fB * Bz;
 
             double[] result_list = new double[3];
-            result_list[0] = calculateWay1;
-            result_list[1] = calculateWay2;
+            result_list[0] = fA;
+            result_list[1] = fB;
             result_list[2] = Math.Sqrt(x*x + y*y + z*z);
             return result_list;
         }
@@ -534,62 +534,62 @@ namespace FlightRoute
             for (int ti = 0; ti < recentlyInfo.Count; ti++)
             {
                 // 计算航线交汇点
-                int num1 = recentlyInfo[ti][0];
-                int num2 = recentlyInfo[ti][1];
-                Vector3 endScheme1 = endPos[num1];
-                Vector3 endScheme2 = endPos[num2];
+                int plane1 = recentlyInfo[ti][0];
+                int plane2 = recentlyInfo[ti][1];
+                Vector3 endScheme1 = endPos[plane1];
+                Vector3 endScheme2 = endPos[plane2];
                 // 进行飞行直线化航行计算的帧数
                 double numFps;
                 // The simulation covers the longer flight time plus one second at checkFps frames
                 // per second: flights of 4.2 and 3 seconds give 5.2 × 10 = 52 frames.
-                if (flyTimeList[num1] >= flyTimeList[num2])
+                if (flyTimeList[plane1] >= flyTimeList[plane2])
                 {
-                    numFps = flyTimeList[num1] + 1;
+                    numFps = flyTimeList[plane1] + 1;
                 }
                 else
                 {
-                    numFps = flyTimeList[num2] + 1;
+                    numFps = flyTimeList[plane2] + 1;
                 }
                 // 开始进行直线航行计算
-                for (int num3 = 0; num3 < numFps * checkFps; num3++)
+                for (int frame = 0; frame < numFps * checkFps; frame++)
                 {
                     // 直线航行计算
-                    endPos[num1].setZero(startPos[num1]);
+                    endPos[plane1].setZero(startPos[plane1]);
                     // 300 / checkFps is integer division: the default 10 gives 30 units per frame,
                     // which is 300 units per second, but a checkFps of 7 gives 42 rather than
                     // about 42.86.
-                    endPos[num1].normalize(300 / checkFps * num3);
-                    if (endPos[num1].getMag() >= lengthList[num1])
+                    endPos[plane1].normalize(300 / checkFps * frame);
+                    if (endPos[plane1].getMag() >= lengthList[plane1])
                     {
-                        endPos[num1] = endScheme1;
+                        endPos[plane1] = endScheme1;
                     }
                     else
                     {
-                        endPos[num1].setFormerly(startPos[num1]);
+                        endPos[plane1].setFormerly(startPos[plane1]);
                     }
-                    endPos[num2].setZero(startPos[num2]);
-                    endPos[num2].normalize(300 / checkFps * num3);
-                    if (endPos[num2].getMag() >= lengthList[num2])
+                    endPos[plane2].setZero(startPos[plane2]);
+                    endPos[plane2].normalize(300 / checkFps * frame);
+                    if (endPos[plane2].getMag() >= lengthList[plane2])
                     {
-                        endPos[num2] = endScheme2;
+                        endPos[plane2] = endScheme2;
                     }
                     else
                     {
-                        endPos[num2].setFormerly(startPos[num2]);
+                        endPos[plane2].setFormerly(startPos[plane2]);
                     }
                     // 检测直线航行后，重新绕行后飞机是否存在碰撞状况
-                    if (GageLength(endPos[num1], endPos[num2]) < (spaceBetween + 300 * (recentDistanceInfo[ti] / lineDistance)))
+                    if (GageLength(endPos[plane1], endPos[plane2]) < (spaceBetween + 300 * (recentDistanceInfo[ti] / lineDistance)))
                     {
-                        endPos[num1] = endScheme1;
-                        endPos[num2] = endScheme2;
-                        int[] scheding = new int[] { num1, num2 };
+                        endPos[plane1] = endScheme1;
+                        endPos[plane2] = endScheme2;
+                        int[] pair = new int[] { plane1, plane2 };
                         // A pair is recorded at most once, at its first conflicting frame, as
                         // lower index then higher index.
-                        scheme.Add(scheding);
+                        scheme.Add(pair);
                         break;
                     }
-                    endPos[num1] = endScheme1;
-                    endPos[num2] = endScheme2;
+                    endPos[plane1] = endScheme1;
+                    endPos[plane2] = endScheme2;
                 }
             }
             // 存储冲突飞机，并修正保存结果
@@ -629,15 +629,15 @@ namespace FlightRoute
                     {
                         numFps = (int)flyTime2 + 1;
                     }
-                    for (int num2 = 0; num2 < numFps * checkFps; num2++)
+                    for (int frame = 0; frame < numFps * checkFps; frame++)
                     {
-                        var erendpos = endpos.setZeroEd(startpos); erendpos.normalize(300 / checkFps * num2);//飞行下一步位置
+                        var erendpos = endpos.setZeroEd(startpos); erendpos.normalize(300 / checkFps * frame);//飞行下一步位置
                         if (erendpos.getMag() >= GageLength(endpos, startpos))
                         {
                             erendpos = endpos;
                         }
                         else { erendpos.setFormerly(startpos); }
-                        var erendpos2 = endpos2.setZeroEd(startpos2); erendpos2.normalize(300 / checkFps * num2);//飞行下一步位置
+                        var erendpos2 = endpos2.setZeroEd(startpos2); erendpos2.normalize(300 / checkFps * frame);//飞行下一步位置
                         if (erendpos2.getMag() >= GageLength(endpos2, startpos2))
                         {
                             erendpos2 = endpos2;
@@ -772,7 +772,7 @@ namespace FlightRoute
             {
                 StrPrint(Convert.ToString(item));
                 var success = false;
-                var mblackup = middlePos[item];//存储基准状态
+                var middleBackup = middlePos[item];//存储基准状态
                 for (int pi = 0; pi < mRate.Length; pi++)
                 {
                     middlePos[item] = FlyBase.SetOddMiddleCurvedValue(startPos[item], endPos[item], mRate[pi]);
@@ -813,7 +813,7 @@ namespace FlightRoute
                 }
                 // If no fraction and shift clears both legs, the waypoint goes back to its value
                 // on entry.
-                if (!success) middlePos[item] = mblackup;//约定状态未实现，调整状态恢复至开始时间
+                if (!success) middlePos[item] = middleBackup;//约定状态未实现，调整状态恢复至开始时间
             }
             return middlePos;
         }

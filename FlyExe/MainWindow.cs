@@ -81,9 +81,9 @@ namespace FlyExe
             StrPrint("开始");
             if (isSelect)
             {
-                string[] strPattern;
+                string[] flightPointNames;
                 // The parsed file must hold at least two routes, since indexes 0 and 1 are read.
-                List<Vector3[]> v2Pos = FlyBase.TxtToPos(path,out strPattern);
+                List<Vector3[]> v2Pos = FlyBase.TxtToPos(path,out flightPointNames);
                 List<Vector3[]> newPos = FlyBase.ExeABypassB(v2Pos[0], v2Pos[1], out isSuccess, StrPrint);
 
 
@@ -122,8 +122,8 @@ namespace FlyExe
 
             if (isSelect)
             {
-                string[] strPattern; // 航点注释
-                List<Vector3[]> v2Pos = FlyBase.TxtToPos(path, out strPattern);
+                string[] flightPointNames; // 航点注释
+                List<Vector3[]> v2Pos = FlyBase.TxtToPos(path, out flightPointNames);
                 List<int[]> outP = FlyBase.AirImitation(v2Pos[0], v2Pos[1], FlyBase.TestR, FlyBase.TestV, 10);
                 string pathStr = "";
                 foreach (var oP in outP)
